@@ -71,8 +71,9 @@ namespace KEd3evexBD
             Set_Appserver(g_valueA, g_valueB);
             // A return value of 1 means the login was rejected, and the server's error text
             // becomes the COM error. A communication or timeout failure inside ProgramLogin
-            // returns 0 instead, so it does not throw here.
-            if (ProgramLogin(g_data_in, out g_data_out,out g_Txterror) == 1)
+            // returns 0 with 0 as its data, and its text becomes the COM error as well, so no
+            // call is retried on a channel with no login.
+            if (ProgramLogin(g_data_in, out g_data_out,out g_Txterror) == 1 || Equals(g_data_out, 0))
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
@@ -90,6 +91,11 @@ namespace KEd3evexBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            // The channel being replaced, faulted or not, is aborted so that it is not leaked.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = (new ServiceWrapper<IKEd3evexWCF>(valueA, valueB)).Channel;
         }
 
