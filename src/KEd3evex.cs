@@ -557,8 +557,7 @@ namespace KEd3evexBD
             try
             {
                 object[] RecibeParam = (object[])pDataIN;
-                int RetVal = com.GenerarRMT(RecibeParam);
-                return RetVal;
+                return com.GenerarRMT(RecibeParam);
             }
             catch (FaultException FEx)
             {
