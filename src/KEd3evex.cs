@@ -46,7 +46,7 @@ namespace KEd3evexBD
         /// during reconnection.
         /// </summary>
         private ServiceReference.IKEd3evexWCF com;
-        //constats store params for InicializeServer()
+        //constats store params for InicializaServer()
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
